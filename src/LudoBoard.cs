@@ -124,7 +124,7 @@ using UnityEngine.UI;
 
         public void GameFinished()
         {
-
+            gameStarted = false;
         }
 
         public void ResetBoard()
