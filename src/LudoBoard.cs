@@ -48,7 +48,8 @@ using UnityEngine.UI;
         public void StartGame()
         {
             gameStarted = true;
-            turnPlayerIndex = UnityEngine.Random.Range(0, 3);
+            List<LudoPlayer> playing = players.FindAll(x => x.playing);
+            turnPlayerIndex = players.IndexOf(playing[UnityEngine.Random.Range(0, playing.Count)]);
             ActivateNewTurn();
         }
 

@@ -40,6 +40,20 @@ public class JobTests : TableTest
     }
 
     [Fact]
+    public void EitherJoinedPlayerMayHaveTheFirstTurn()
+    {
+        int redFirst = 0;
+        for (int i = 0; i < 600; i++)
+        {
+            board.ResetBoard();
+            if (StartTwoLocals() == red)
+                redFirst++;
+        }
+        // one in two, not two in three
+        Assert.InRange(redFirst, 240, 360);
+    }
+
+    [Fact]
     public void ARollShowsTheFaceOfItsNumber()
     {
         int rolled = 0;
