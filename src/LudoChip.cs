@@ -90,7 +90,10 @@ using UnityEngine;
         public void ResetChip()
         {
             if(spawnedParticle != null)
+            {
                 ObjPool.Despawn("common", spawnedParticle);
+                spawnedParticle = null;
+            }
             
             for (int i = 0; i < runningCoroutines.Count; i++)
             {

@@ -194,6 +194,7 @@ using UnityEngine.UI;
             if(spawnedCrown != null)
             {
                 ObjPool.Despawn("common", spawnedCrown);
+                spawnedCrown = null;
             }
 
             if (rank > 0 && rank < 5)
