@@ -64,7 +64,7 @@ using UnityEngine.UI;
             dice.SetTappable(false);
         }
 
-        public event Action MultipleMovesAvailble;
+        public event Action MultipleMovesAvailable;
 
         public void OnDiceRolled(int number)
         {
@@ -145,8 +145,8 @@ using UnityEngine.UI;
                     availableMoves[i].chip.SetTappable(true);
                 }
 
-                if (MultipleMovesAvailble != null)
-                    MultipleMovesAvailble();
+                if (MultipleMovesAvailable != null)
+                    MultipleMovesAvailable();
             }
         }
 

@@ -15,13 +15,13 @@ using UnityEngine.UI;
                 player = GetComponent<LudoPlayer>();
 
             player.TurnStarted += OnTurnStarted;
-            player.MultipleMovesAvailble += OnMultipleMovesAvailable;
+            player.MultipleMovesAvailable += OnMultipleMovesAvailable;
         }
 
         void OnDisable()
         {
             player.TurnStarted -= OnTurnStarted;
-            player.MultipleMovesAvailble -= OnMultipleMovesAvailable;
+            player.MultipleMovesAvailable -= OnMultipleMovesAvailable;
         }
 
         void OnTurnStarted()
